@@ -121,8 +121,8 @@ namespace InternetRadio {
         public void OnFavoriteSelectEvent(UIMenu sender, UIMenuItem item, int index) {
             musicPlayer.controls.stop();
             // The favourites menu is built from Favorites in order, skipping URLs not in List, so
-            // index matches Favorites only while every favourite is still a known station.
-            PlaySongFromUrl(RadioList.Favorites[index]);
+            // index counts only the favourites that are known stations.
+            PlaySongFromUrl(RadioList.Favorites.Where(url => RadioList.List.Any(k => k.Item2 == url)).ElementAt(index));
 
             if (_currentlyPlaying != null) {
                 _currentlyPlaying.SetRightBadge(UIMenuItem.BadgeStyle.None);
