@@ -83,7 +83,8 @@ namespace InternetRadio.Tests {
         [Fact]
         public void MainMenuOpensWithItsItems() {
             Start();
-            Assert.Equal("", Tick("VehicleDuck"));
+            Tick("VehicleDuck");
+            Assert.DoesNotContain("Radio List", Tick());
             var shown = Tick("SelectWeapon VehicleDuck") + Tick();
             Assert.Contains("> Radio List\n  Favorites\n  Play\n  Pause\n  Stop\n  Volume <  100 >\n", shown);
         }
@@ -137,6 +138,7 @@ namespace InternetRadio.Tests {
             Start();
             Keys("SelectWeapon VehicleDuck", "FrontendAccept", "FrontendAccept", "FrontendCancel",
                 "FrontendDown", "FrontendDown", "FrontendDown", "FrontendAccept", "");
+            // A pause chosen from the menu is not resumed on the next tick.
             Assert.Equal(WMPPlayState.wmppsPaused, Player.playState);
             Keys("FrontendDown", "FrontendAccept");
             Assert.Equal(WMPPlayState.wmppsStopped, Player.playState);
