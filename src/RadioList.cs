@@ -24,9 +24,8 @@ namespace InternetRadio {
                 try {
                     while (true) {
                         var text = sr.ReadLine();
-                        if (text != null) {
-                            // A line needs "name~url"; a line without '~' throws, and the catch
-                            // ends loading, keeping stations read before it.
+                        // A line needs "name~url"; a blank line or one without '~' is skipped.
+                        if (text != null && text.Contains("~")) {
                             var radioSection = text.Split('~');
                             List.Add(new Tuple<string, string>(radioSection[0], radioSection[1]));
                         }

@@ -75,9 +75,9 @@ namespace InternetRadio.Tests {
         }
 
         [Fact]
-        public void StartLoadsStationsUpToALineWithoutTilde() {
-            Start("A~ua\nB~ub\nno tilde\nC~uc");
-            Assert.Equal(new[] { "ua", "ub" }, RadioList.List.ConvertAll(k => k.Item2));
+        public void StartSkipsBlankLinesAndLinesWithoutTilde() {
+            Start("A~ua\n\nB~ub\nno tilde\nC~uc");
+            Assert.Equal(new[] { "ua", "ub", "uc" }, RadioList.List.ConvertAll(k => k.Item2));
         }
 
         [Fact]
