@@ -57,9 +57,9 @@ namespace InternetRadio {
             _mainMenu.OnItemSelect += OnItemSelectEvent;
             // A saved volume outside 1..100 gives an index outside the list; the value is applied
             // as read.
-            var vol2 = RadioList.LoadVolume();
-            musicPlayer.settings.volume = vol2;
-            ((UIMenuListItem) _mainMenu.MenuItems[5]).Index = vol2 - 1;
+            var savedVolume = RadioList.LoadVolume();
+            musicPlayer.settings.volume = savedVolume;
+            ((UIMenuListItem) _mainMenu.MenuItems[5]).Index = savedVolume - 1;
         }
 
         private void InitialiseRadioList() {
