@@ -67,11 +67,11 @@ namespace InternetRadio {
             _menuPool.Add(_radioList);
 
             foreach (var radio in RadioList.List) {
-                UIMenuItem _item = new UIMenuItem(radio.Item1);
+                UIMenuItem item = new UIMenuItem(radio.Item1);
                 if (RadioList.Favorites.Contains(radio.Item2)) {
-                    _item.SetLeftBadge(UIMenuItem.BadgeStyle.Star);
+                    item.SetLeftBadge(UIMenuItem.BadgeStyle.Star);
                 }
-                _radioList.AddItem(_item);
+                _radioList.AddItem(item);
             }
             _radioList.RefreshIndex();
 
